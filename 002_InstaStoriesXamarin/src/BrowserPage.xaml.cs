@@ -6,7 +6,6 @@ using System;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Xamarin.Auth;
 
 using InstaStoriesXamarin.Classes;
 

@@ -17,7 +17,6 @@ using DLToolkit.Forms.Controls;
 using InstaStoriesXamarin.Exceptions;
 using Microsoft.AppCenter.Crashes;
 using InstaStoriesXamarin.Classes;
-using InstaStoriesXamarin.ViewModels.Base;
 using InstaStoriesXamarin.CustomControls;
 
 namespace InstaStoriesXamarin

@@ -2,13 +2,14 @@
  * Tracks the free edition's license state in one shared instance created on first access: whether
  * ads show, whether downloads are capped, and whether today's cap of ten has been reached.
  * Download counts, usage counts and the per-product opt-outs live in
- * UserSettingsViewModel.Current, which this class reads and writes. Every read of Current
- * reapplies TempInitialize, so after any access ads are on and downloads are uncapped.
+ * UserSettingsViewModel.Current, which this class reads and writes. The purchase state comes from
+ * App.BillingService.
  * CheckPurchaseOffersAsync offers an upgrade on every fourth use and respects the opt-outs that
  * DontShowOfferAgain records.
  */
 using System;
 using System.Threading.Tasks;
+using Xamarin.Forms;
 
 namespace InstaStoriesXamarin.ViewModels
 {
@@ -31,9 +32,6 @@ namespace InstaStoriesXamarin.ViewModels
                     current = new LicenseInfoViewModel();
                 }
 
-                // Runs on every read, not only on creation, so flag values set earlier are
-                // overwritten whenever Current is accessed.
-                current.TempInitialize();
                 return current;
             }
         }
@@ -91,6 +89,7 @@ namespace InstaStoriesXamarin.ViewModels
 
         public void Initialize()
         {
+            UpdateLicenses();
         }
 
         public async Task<bool> CheckPurchaseOffersAsync()
@@ -128,10 +127,25 @@ namespace InstaStoriesXamarin.ViewModels
 
         public async Task ShowPurchaseDialogAsync(Products product)
         {
+            string choice = await Application.Current.MainPage.DisplayActionSheet(
+                GetPurchaseItemTitleText(product) + "\n" + GetPurchaseItemContentText(product), "Not now", null, "Buy", "Don't show again");
+            if (choice == "Buy")
+            {
+                await PurchaseProductAsync(product);
+            }
+            else if (choice == "Don't show again")
+            {
+                DontShowOfferAgain(product, true);
+            }
         }
 
         public async Task PurchaseProductAsync(Products product)
         {
+            string productId = product == Products.AdFree ? adsProductId : unlimitedDownloadProductId;
+            if (await App.BillingService.PurchaseAsync(productId))
+            {
+                LicenseInformation_LicenseChanged();
+            }
         }
 
         /// <summary>
@@ -167,6 +181,8 @@ namespace InstaStoriesXamarin.ViewModels
 
         private void UpdateLicenses()
         {
+            IsAdEnabled = !App.BillingService.IsPurchased(adsProductId);
+            IsDownloadLimited = !App.BillingService.IsPurchased(unlimitedDownloadProductId);
         }
 
         private string GetPurchaseItemContentText(Products product)

@@ -4,7 +4,9 @@
  * Unlike the story and profile models, ImageUrl has no placeholder fallback, so a blank value
  * reaches the view unchanged.
  */
+using System;
 using System.Threading.Tasks;
+using Xamarin.Forms;
 
 namespace InstaStoriesXamarin.ViewModels
 {
@@ -86,6 +88,16 @@ namespace InstaStoriesXamarin.ViewModels
 
         public async Task LaunchAsync()
         {
+            try
+            {
+                if (!string.IsNullOrWhiteSpace(Url))
+                {
+                    Device.OpenUri(new Uri(Url, UriKind.RelativeOrAbsolute));
+                }
+            }
+            catch (Exception)
+            {
+            }
         }
     }
 }

@@ -211,7 +211,7 @@ namespace InstaStoriesXamarin.ViewModels
         }
 
         //The caller class is working with exceptions (try/catch)
-        private void ValidateResponse<T>(IResult<T> result)
+        internal static void ValidateResponse<T>(IResult<T> result)
         {
             // Maps a failed reply to a typed exception. A reply with no Info gives a general
             // Exception, and challenge, login-required and bad-password replies each get their own
@@ -221,7 +221,7 @@ namespace InstaStoriesXamarin.ViewModels
             if (result.Info == null)
                 throw new Exception("Something wrong happened. Please try again");
             if (result.Info.ResponseType == ResponseType.ChallengeRequired)
-                throw new CheckPointRequiredException(result.Info.Message, result.Info.Exception);
+                throw new CheckPointRequiredException(result.Info.Message, result.Info.Exception) { Data = { { "checkpointUrl", result.Info.Value as string } } };
             if (result.Info.ResponseType == ResponseType.LoginRequired)
                 throw new LoginRequiredException(result.Info.Message, result.Info.Exception);
             if (result.Info.ResponseType == ResponseType.BadPassword)

@@ -12,7 +12,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
-using InstaSharper.Classes.Android.DeviceInfo;
 using InstaSharper.Classes.Models;
 
 

@@ -94,8 +94,8 @@ namespace InstaStoriesXamarin.ViewModels
 
         public static bool IsNewerUpdate(UpdateMessageViewModel update)
         {
-
-            return false;
+            return update != null && System.Version.TryParse(update.NewVersion, out var version)
+                && version > typeof(App).Assembly.GetName().Version;
         }
     }
 }
