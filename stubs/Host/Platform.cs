@@ -70,6 +70,7 @@ namespace StorySaverHost
             var app = new App();
             shownPage = null;
             Navigation.Platform = new NativeSizes();
+            ShowOnScreen(Navigation);
             Navigation.Pushed += (s, e) => ShowCurrentPage();
             Navigation.Popped += (s, e) => ShowCurrentPage();
             Navigation.PoppedToRoot += (s, e) => ShowCurrentPage();
@@ -96,6 +97,10 @@ namespace StorySaverHost
             pendingDialog = answer;
         }
 
+        /// <summary>Marks a page as shown by the platform, as a renderer would; until then its dialogs wait.</summary>
+        private static void ShowOnScreen(Page page) =>
+            typeof(VisualElement).GetProperty("IsPlatformEnabled").SetValue(page, true);
+
         private static void ShowCurrentPage()
         {
             if (shownPage == CurrentPage)
@@ -105,6 +110,7 @@ namespace StorySaverHost
 
             shownPage?.SendDisappearing();
             shownPage = CurrentPage;
+            ShowOnScreen(shownPage);
             Print("page: " + shownPage.GetType().Name);
             shownPage.SendAppearing();
         }

@@ -28,9 +28,14 @@ namespace InstaStoriesXamarin.Tests
             Environment.SetEnvironmentVariable("STORYSAVER_HOME", Path.Combine(Path.GetTempPath(), "storysaver-tests-" + Guid.NewGuid().ToString("N")));
         }
 
-        /// <summary>Starts the app with nobody signed in.</summary>
+        /// <summary>Starts the app with nobody signed in, counting starts from 1 so that no upgrade offer opens.</summary>
         public static void StartSignedOut()
         {
+            if (Application.Current != null)
+            {
+                InstaStoriesXamarin.ViewModels.UserSettingsViewModel.Current.UsageNumber = 0;
+            }
+
             Host.Start();
             if (Host.CurrentPage is MainPage)
             {

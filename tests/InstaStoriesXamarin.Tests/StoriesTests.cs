@@ -36,7 +36,7 @@ namespace InstaStoriesXamarin.Tests
         {
             SignIn("alice", "wonderland");
 
-            Screen.Type("searchBox", "fish");
+            Screen.Type("searchBox", "fra");
             Eventually(() => Host.CurrentPage is SearchPage && Screen.Texts().Contains("frank"));
             Screen.Type("searchBox", "nobody-here");
             Eventually(() => Screen.Texts().Contains("No results found."));
