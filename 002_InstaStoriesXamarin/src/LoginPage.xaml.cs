@@ -194,6 +194,8 @@ namespace InstaStoriesXamarin
                 // This is the trimmed password that was sent, so the two-factor page receives the
                 // same value.
                 model.Password = password;
+                progressRing.IsVisible = false;
+                loginButton.IsEnabled = true;
 
                 await Navigate.ToAsync(this, new LoginTwoFactorPage(model), false);
 

@@ -70,6 +70,10 @@ namespace InstaStoriesXamarin.Tests
             StartSignedOut();
             Login("bob", "builder");
             Eventually(() => Host.CurrentPage is LoginTwoFactorPage);
+            Screen.Back();
+            Eventually(() => Host.CurrentPage is LoginPage);
+            Screen.Click("Log in");
+            Eventually(() => Host.CurrentPage is LoginTwoFactorPage);
             Assert.Contains("Enter the code we sent to your number ending in (42)", Screen.Texts());
 
             Screen.Type("SecurityCodeTextBox", "000000");

@@ -68,8 +68,15 @@ namespace InstaStoriesXamarin.Tests
             SignIn("alice", "wonderland");
             Screen.Tap(0);
 
-            Eventually(() => Host.CurrentPage is UserStoriesPage && Screen.Texts().Contains("<Download>"));
+            Eventually(() => Host.CurrentPage is UserStoriesPage && Screen.Texts().Count(t => t == "<Download>") == 2);
             Assert.Contains("follows you", Screen.Texts());
+
+            // dave's second story has no pictures: it shows the placeholder and an empty viewer.
+            Assert.Contains("image ms-appx:///Assets/StoryPlaceHolder.png", Screen.Texts());
+            Screen.Tap(1);
+            Eventually(() => Host.CurrentPage is StoryViewerPage);
+            Screen.Click("X");
+            Eventually(() => Host.CurrentPage is UserStoriesPage);
         }
 
         [Fact]

@@ -39,9 +39,10 @@ namespace InstaStoriesXamarin.CustomControls
             if (story == null) return;
             if (story.MediaType == MediaTypes.Image)
             {
-                // Ordering by height and taking the last item picks the tallest rendition. Last
-                // throws if Images is empty.
-                var lastImageBy = story.Images.OrderBy(x => x.Height).Last();
+                // Ordering by height and taking the last item picks the tallest rendition. An
+                // empty Images list leaves nothing to show.
+                var lastImageBy = story.Images.OrderBy(x => x.Height).LastOrDefault();
+                if (lastImageBy == null) return;
                 var imageUrl = lastImageBy.Url;
                 ItemSize = new Size(lastImageBy.Width, lastImageBy.Height);
                 ContentControl.Content = new Image

@@ -467,9 +467,9 @@ namespace InstaStoriesXamarin.ViewModels
                 }
 
                 // The thumbnail is the first image in alphabetical order of its URI string, not
-                // the largest one. An Images list that is non-null but empty makes First throw
-                // InvalidOperationException.
-                story.ThumbnailPic = instaStoryItem.Images.OrderBy(x => x.URI).First().URI;
+                // the largest one. An empty Images list leaves it null, which reads as the
+                // placeholder.
+                story.ThumbnailPic = instaStoryItem.Images.OrderBy(x => x.URI).FirstOrDefault()?.URI;
             }
 
             if (instaStoryItem.VideoVersions != null)
