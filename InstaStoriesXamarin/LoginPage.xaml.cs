@@ -39,7 +39,7 @@ namespace InstaStoriesXamarin
         {
             base.OnAppearing();
             // The event value is the runtime type name, so this page reports "LoginPage".
-            App.FirebaseService.LogEvent($"PageView", this.GetType().Name);
+            App.FirebaseService.LogEvent("PageView", this.GetType().Name);
         }
 
         private async void LoginButton_Click(object sender, EventArgs e)
@@ -66,31 +66,31 @@ namespace InstaStoriesXamarin
             {
                 // True means a field is blank. Either blank field alone is enough to stop before
                 // any sign-in call.
-                var isValid = false;
+                var hasBlankField = false;
                 username = this.UsernameTextBox.Text;
                 password = this.PasswordTextBox.Text;
                 this.ErrorMessageTextBlock.Text = "";
 
                 if (string.IsNullOrWhiteSpace(username))
                 {
-                    isValid = true;
+                    hasBlankField = true;
                 }
 
                 if (string.IsNullOrWhiteSpace(password))
                 {
-                    isValid = true;
+                    hasBlankField = true;
                 }
 
                 var properties = new Dictionary<string, string>{
 
                     {"Master", username },
-                    {"LoginAttempt", $"login" },
+                    {"LoginAttempt", "login" },
                 };
                 // Sent before the blank-field check, so empty attempts are counted too, with a
                 // null or blank "Master" value.
-                Analytics.TrackEvent($"NewAccount", properties);
+                Analytics.TrackEvent("NewAccount", properties);
 
-                if (isValid)
+                if (hasBlankField)
                 {
                     this.ErrorMessageTextBlock.Text = "Please enter your username and password.";
                     return;
@@ -139,13 +139,13 @@ namespace InstaStoriesXamarin
                 loginButton.IsEnabled = true;
                 this.PasswordTextBox.Text = string.Empty;
 
-                var prop1 = new Dictionary<string, string>{
+                var properties = new Dictionary<string, string>{
                     {"Master", username},
                     {"Status", "Failed"},
                     {"Text", lex.Message},
-                    { "LoginAttempt", $"login" },
+                    { "LoginAttempt", "login" },
                 };
-                Crashes.TrackError(lex, prop1);
+                Crashes.TrackError(lex, properties);
             }
             catch (CheckPointRequiredException cex)
             {
@@ -163,13 +163,13 @@ namespace InstaStoriesXamarin
                     await Navigate.ToAsync(this, new BrowserPage(url), false);
                 }
 
-                var prop4 = new Dictionary<string, string>{
+                var properties = new Dictionary<string, string>{
                     {"Master", username},
                     {"Status", "Failed"},
                     {"Text", cex.Message},
-                    { "LoginAttempt", $"login" },
+                    { "LoginAttempt", "login" },
                 };
-                Crashes.TrackError(cex, prop4);
+                Crashes.TrackError(cex, properties);
             }
             catch (TwoFactorRequiredException tfrex)
             {
@@ -199,15 +199,15 @@ namespace InstaStoriesXamarin
 
                 await Navigate.ToAsync(this, new LoginTwoFactorPage(model), false);
 
-                var prop3 = new Dictionary<string, string>{
+                var properties = new Dictionary<string, string>{
                     {"Master", username},
                     {"Status", "Failed"},
                     {"Text", "TwoFactorRequired"},
-                    { "LoginAttempt", $"login" },
+                    { "LoginAttempt", "login" },
                 };
                 // Reported with the fixed text "TwoFactorRequired" rather than the exception
                 // message.
-                Crashes.TrackError(tfrex, prop3);
+                Crashes.TrackError(tfrex, properties);
             }
             catch (ArgumentException argex)
             {
@@ -216,16 +216,16 @@ namespace InstaStoriesXamarin
                 loginButton.IsEnabled = true;
                 this.PasswordTextBox.Text = string.Empty;
 
-                var prop2 = new Dictionary<string, string>{
+                var properties = new Dictionary<string, string>{
                     { "Master", username },
                     { "Status", "Failed" },
                     { "Text", argex.Message },
                     { "Trace", argex.StackTrace },
-                    { "LoginAttempt", $"login" },
+                    { "LoginAttempt", "login" },
                 };
                 // This branch and the JSON branch add the stack trace to the report. The
                 // checkpoint and two-factor reports do not.
-                Crashes.TrackError(argex, prop2);
+                Crashes.TrackError(argex, properties);
             }
             catch (JsonReaderException jex)
             {
@@ -235,14 +235,14 @@ namespace InstaStoriesXamarin
                 loginButton.IsEnabled = true;
                 this.PasswordTextBox.Text = string.Empty;
 
-                var prop2 = new Dictionary<string, string>{
+                var properties = new Dictionary<string, string>{
                     { "Master", username },
                     { "Status", "Failed" },
                     { "Text", jex.Message },
                     { "Trace", jex.StackTrace },
-                    { "LoginAttempt", $"login" },
+                    { "LoginAttempt", "login" },
                 };
-                Crashes.TrackError(jex, prop2);
+                Crashes.TrackError(jex, properties);
             }
             catch (Exception ex)
             {
@@ -272,7 +272,7 @@ namespace InstaStoriesXamarin
                         }
                     }
                 }
-                props.Add("LoginAttempt", $"login");
+                props.Add("LoginAttempt", "login");
                 Crashes.TrackError(ex, props);
             }
             finally
