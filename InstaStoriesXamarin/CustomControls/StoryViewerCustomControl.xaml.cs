@@ -41,10 +41,10 @@ namespace InstaStoriesXamarin.CustomControls
             {
                 // Ordering by height and taking the last item picks the tallest rendition. An
                 // empty Images list leaves nothing to show.
-                var lastImageBy = story.Images.OrderBy(x => x.Height).LastOrDefault();
-                if (lastImageBy == null) return;
-                var imageUrl = lastImageBy.Url;
-                ItemSize = new Size(lastImageBy.Width, lastImageBy.Height);
+                var tallestImage = story.Images.OrderBy(x => x.Height).LastOrDefault();
+                if (tallestImage == null) return;
+                var imageUrl = tallestImage.Url;
+                ItemSize = new Size(tallestImage.Width, tallestImage.Height);
                 ContentControl.Content = new Image
                 {
                     Source = ImageSource.FromUri(new Uri(imageUrl, UriKind.RelativeOrAbsolute)),
@@ -60,9 +60,9 @@ namespace InstaStoriesXamarin.CustomControls
                 // while the date and visibility below still update.
                 try
                 {
-                    var lastImageBy = story.Videos.OrderBy(x => x.Height).Last();
-                    var videoUrl = lastImageBy.Url;
-                    ItemSize = new Size(lastImageBy.Width, lastImageBy.Height);
+                    var tallestVideo = story.Videos.OrderBy(x => x.Height).Last();
+                    var videoUrl = tallestVideo.Url;
+                    ItemSize = new Size(tallestVideo.Width, tallestVideo.Height);
                     VideoPlayer vPlayer = new VideoPlayer
                     {
                         Source = new UriVideoSource

@@ -493,7 +493,7 @@ namespace InstaStoriesXamarin.ViewModels
         /// StorySaver-abc.jpg. A path with no extension gives StorySaver-abc, and a null url gives
         /// null.
         /// </summary>
-        private string GetFileName(string url, string id)
+        private string GetFileName(string url, string code)
         {
             if (url == null)
             {
@@ -502,7 +502,7 @@ namespace InstaStoriesXamarin.ViewModels
 
             var uri = new Uri(url, UriKind.RelativeOrAbsolute);
             var extension = System.IO.Path.GetExtension(uri.AbsolutePath);
-            return string.Format("StorySaver-{0}{1}", id, extension);
+            return string.Format("StorySaver-{0}{1}", code, extension);
         }
     }
 }
