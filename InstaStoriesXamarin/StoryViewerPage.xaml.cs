@@ -19,9 +19,6 @@ namespace InstaStoriesXamarin
         {
             InitializeComponent();
 
-            Story = new StoryViewModel
-            {
-            };
             Story = story;
         }
 

@@ -229,7 +229,7 @@ namespace InstaStoriesXamarin.ViewModels
             if (result.Info.ResponseType == ResponseType.TwoFactorRequired)
             {
                 var wrapper = result.Info.Value as LoginTwoFactorResponse;
-                var exception = new TwoFactorRequiredException
+                throw new TwoFactorRequiredException
                 {
                     Data =
                     {
@@ -238,8 +238,6 @@ namespace InstaStoriesXamarin.ViewModels
                         {"two_factor_identifier", wrapper.TwoFactorInfo.TwoFactorIdentifier}
                     }
                 };
-
-                throw exception;
             }
 
             throw new LoginException(result.Info.Message, result.Info.Exception);

@@ -53,7 +53,7 @@ namespace InstaStoriesXamarin.ViewModels
         {
             get
             {
-                return string.Format(string.Format("Enter the code we sent to your number ending in ({0})", ObfuscatedPhoneNumber));
+                return string.Format("Enter the code we sent to your number ending in ({0})", ObfuscatedPhoneNumber);
             }
         }
 
