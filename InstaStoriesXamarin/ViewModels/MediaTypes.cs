@@ -1,8 +1,6 @@
 /*
  * Media kinds of a story, with image as 1 and video as 2.
  */
-using Newtonsoft.Json;
-
 namespace InstaStoriesXamarin.ViewModels
 {
     public enum MediaTypes
